@@ -37,6 +37,9 @@ namespace BeltaRia {
                     SecurityIdentifier usersSid = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
                     PipeSecurity pipeSecurity = new PipeSecurity();
                     pipeSecurity.SetAccessRule(new PipeAccessRule(usersSid, PipeAccessRights.ReadWrite, AccessControlType.Allow));
+                    if (Environment.OSVersion.Platform != PlatformID.Win32NT) {
+                        pipeSecurity = null;
+                    }
                     pipeServer = new NamedPipeServerStream(Encoding.ASCII.GetString(PipeName), PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, MAXRXBUFFERSIZE, MAXRXBUFFERSIZE, pipeSecurity, HandleInheritability.None);
                 } catch (Exception) {
                     return null;

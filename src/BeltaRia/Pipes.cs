@@ -73,6 +73,14 @@ namespace BeltaRia {
             List<byte> received = new List<byte>();
             try {
                 while (DateTime.Now.Subtract(start).TotalMilliseconds < QREAD_TIMEOUT) {
+                    if (state.PipeBroken) {
+                        return null;
+                    }
+                    // The frame is not whole yet: read on once the last read's bytes are taken.
+                    if (state.ReadEnded && state.Data.Count == 0) {
+                        state.ReadEnded = false;
+                        pipestream.BeginRead(state.AppBuffer, 0, state.AppBuffer.Length, new AsyncCallback(ReadQuestionCallback), state);
+                    }
                     if (state.Data.Count > 0) {
                         SpinWait.SpinUntil(() => Interlocked.CompareExchange(ref usingResourceSchedule, LOCK, UNLOCK) == UNLOCK);
                         received.AddRange(state.Data.ToArray());
@@ -111,7 +119,10 @@ namespace BeltaRia {
                 for (int i = 0; i < bytesRead; i++) {
                     state.Data.Add(state.AppBuffer[i]);
                 }
+                state.ReadEnded = true;
                 Interlocked.Exchange(ref usingResourceSchedule, UNLOCK);
+            } else {
+                state.PipeBroken = true;
             }
         }
 
@@ -126,6 +137,14 @@ namespace BeltaRia {
             List<byte> received = new List<byte>();
             try {
                 while (DateTime.Now.Subtract(start).TotalMilliseconds < AREAD_TIMEOUT) {
+                    if (state.PipeBroken) {
+                        return null;
+                    }
+                    // The frame is not whole yet: read on once the last read's bytes are taken.
+                    if (state.ReadEnded && state.Data.Count == 0) {
+                        state.ReadEnded = false;
+                        pipestream.BeginRead(state.AppBuffer, 0, state.AppBuffer.Length, new AsyncCallback(ReadAnswerCallback), state);
+                    }
                     if (state.Data.Count > 0) {
                         SpinWait.SpinUntil(() => Interlocked.CompareExchange(ref usingResourceSchedule, LOCK, UNLOCK) == UNLOCK);
                         received.AddRange(state.Data.ToArray());
@@ -164,7 +183,10 @@ namespace BeltaRia {
                 for (int i = 0; i < bytesRead; i++) {
                     state.Data.Add(state.AppBuffer[i]);
                 }
+                state.ReadEnded = true;
                 Interlocked.Exchange(ref usingResourceSchedule, UNLOCK);
+            } else {
+                state.PipeBroken = true;
             }
         }
 
@@ -446,6 +468,10 @@ namespace BeltaRia {
 
             public List<byte> Data { get; set; }
 
+            public bool ReadEnded { get; set; }
+
+            public bool PipeBroken { get; set; }
+
             public NamedPipeServerStream Server { get; set; }
         }
 
@@ -459,6 +485,10 @@ namespace BeltaRia {
             }
 
             public List<byte> Data { get; set; }
+
+            public bool ReadEnded { get; set; }
+
+            public bool PipeBroken { get; set; }
 
             public NamedPipeClientStream Client { get; set; }
         }

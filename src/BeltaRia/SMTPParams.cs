@@ -90,7 +90,7 @@ namespace BeltaRia
                 return SMTPParamsError.ERR_ADDRESSFROM;
             if (!IsValidEmail(AddressFrom))
                 return SMTPParamsError.ERR_ADDRESSFROM_WRONG;
-            if (AddressTo.Length == 0)
+            if (AddressTo == null || AddressTo.Length == 0)
                 return SMTPParamsError.ERR_ADDRESSTO;
             // Every recipient must be a bare address; one bad entry fails the whole list.
             for (int i = 0; i < AddressTo.Length; i++)

@@ -108,10 +108,9 @@ namespace BeltaRia {
 
         private static void ReadQuestionCallback(IAsyncResult ar) {
             PipeDataQuestion state = (PipeDataQuestion)ar.AsyncState;
-            NamedPipeServerStream server = state.Server;
             int bytesRead = 0;
             try {
-                bytesRead = server.EndRead(ar);
+                bytesRead = state.Server.EndRead(ar);
             } catch (Exception) {
             }
             if (bytesRead > 0) {
@@ -172,10 +171,9 @@ namespace BeltaRia {
 
         private static void ReadAnswerCallback(IAsyncResult ar) {
             PipeDataAnswer state = (PipeDataAnswer)ar.AsyncState;
-            NamedPipeClientStream client = state.Client;
             int bytesRead = 0;
             try {
-                bytesRead = client.EndRead(ar);
+                bytesRead = state.Client.EndRead(ar);
             } catch (Exception) {
             }
             if (bytesRead > 0) {

@@ -27,7 +27,7 @@ namespace BeltaRia {
 
         public static readonly int MAXRXBUFFERSIZE = 65536;
 
-        private static int usingResourceSchedule = 0;
+        private static int usingResourceSchedule = UNLOCK;
 
         internal static byte[] PipeName = Encoding.ASCII.GetBytes("RaldaDorStatusMonitorServicePipe");
 
